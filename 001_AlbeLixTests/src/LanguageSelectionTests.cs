@@ -19,7 +19,7 @@ namespace AlbeLix.Tests
             {
                 // A null or empty culture code from ExtractCulture fails the test for that
                 // language; later languages are not checked.
-                Assert.IsNotNullOrEmpty(LanguageSelection.ExtractCulture(possibleLanguage));
+                Assert.That(LanguageSelection.ExtractCulture(possibleLanguage), Is.Not.Null.And.Not.Empty);
             }
 
             // Elapsed time is printed as whole milliseconds, truncated by the int cast.

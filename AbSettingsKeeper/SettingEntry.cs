@@ -1,0 +1,7 @@
+namespace AbSettingsKeeper
+{
+    public class SettingEntry
+    {
+        public string Value { get; set; }
+    }
+}

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using AbGui;
-using AbSettings;
+using AbSettingsKeeper;
 using CCFinder.Forms;
 using FlickrNet;
 using Application = System.Windows.Application;

@@ -10,7 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using AbGui.Controls.NotifyIcon;
-using AbSettings;
+using AbSettingsKeeper;
 using AbWpfRegistration;
 using CCFinder.Properties;
 using Application = System.Windows.Application;

@@ -8,7 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using AbSettings;
+using AbSettingsKeeper;
 
 namespace CCFinder.Controls
 {

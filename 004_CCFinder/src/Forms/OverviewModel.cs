@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-using AbSettings;
+using AbSettingsKeeper;
 using AbTranslateLib;
 using System.Windows.Media.Imaging;
 using FlickrNet;

@@ -99,11 +99,9 @@ namespace CalviRa
                 {
                     // no directory?
                 }
-                // Runs after each directory, so the message repeats for every directory scanned
-                // while nothing has been found.
-                if (allLanguages == null || allLanguages.Count < 1)
-                    System.Console.WriteLine("No language files found in dirs: " + additionalDirectory + ", " + String.Join(", ", dirs.ToArray()));
             }
+            if (allLanguages == null || allLanguages.Count < 1)
+                System.Console.WriteLine("No language files found in dirs: " + additionalDirectory + ", " + String.Join(", ", dirs.ToArray()));
 
             // append all language files with ABCORE at Name to the language files
             foreach (String dir in dirs)
@@ -359,9 +357,7 @@ namespace CalviRa
             if (sk == null || culture == null)
                 return;
             sk.SetEntry("abcore.calvira.culture", culture);
-            // When subCulture is null, the stored subculture entry keeps its earlier value.
-            if(subCulture != null)
-                sk.SetEntry("abcore.calvira.subculture", subCulture);
+            sk.SetEntry("abcore.calvira.subculture", subCulture);
         }
         /// <summary>
         /// All comparisons ignore case. A null culture returns the standard language even when

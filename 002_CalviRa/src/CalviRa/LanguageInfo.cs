@@ -93,6 +93,7 @@ namespace CalviRa
         // Name of the correctponding program
         private string program;
 
+        [TypeConverter(typeof(CalviRaEditor.ProgramSelectionConverter))]
         public string Program
         {
             get { return program; }
@@ -247,11 +248,10 @@ namespace CalviRa
             }
 
             // Placeholders are 1-based, so "Saved %1 of %2" with {"3","5"} gives "Saved 3 of 5".
-            // "%1" is replaced before "%10", so with ten or more parameters "%10" becomes the
-            // first parameter followed by "0".
+            // The highest number goes first, so "%10" is replaced before "%1".
             if (parameters != null)
             {
-                for (int i = 0; i < parameters.Length; i++)
+                for (int i = parameters.Length - 1; i >= 0; i--)
                 {
                     result = result.Replace("%" + (i + 1), parameters[i]);
                 }

@@ -20,7 +20,7 @@ namespace CCFinder
             m_header.MainWindow = this;
         
             // Otherwise imagePicture has no source, so its Auto column measures zero width.
-            if (Language.IsGermanStatic())
+            if (CCFinder.Language.IsGermanStatic())
             {
                 System.Windows.Media.Imaging.BitmapImage logo = new System.Windows.Media.Imaging.BitmapImage();
                 logo.BeginInit();

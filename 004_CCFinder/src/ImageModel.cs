@@ -371,11 +371,12 @@ namespace CCFinder
             set
             {
                 _isSelected = value;
-                // OverviewModel has to be set before this is toggled; setting true twice adds this
-                // instance to SelectedImages twice.
+                // OverviewModel has to be set before this is toggled; setting true twice keeps one
+                // entry in SelectedImages.
                 if (_isSelected)
                 {
-                    OverviewModel.SelectedImages.Add(this);
+                    if (!OverviewModel.SelectedImages.Contains(this))
+                        OverviewModel.SelectedImages.Add(this);
 
                 } else
                 {

@@ -80,7 +80,7 @@ namespace CCFinder
             if (Utils.WindowsVersionInfo.Version != Utils.WindowsVersion.WinXP)
             {
                 //set icon
-                Uri iconUri = new Uri("pack://application:,,/creative_commons.ico", UriKind.RelativeOrAbsolute);
+                Uri iconUri = new Uri("pack://application:,,,/creative_commons.ico", UriKind.RelativeOrAbsolute);
                 IconBitmapDecoder ibd = new IconBitmapDecoder(iconUri, BitmapCreateOptions.None, BitmapCacheOption.Default);
                 Icon = ibd.Frames[0];
             }

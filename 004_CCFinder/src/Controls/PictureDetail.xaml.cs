@@ -111,9 +111,7 @@ namespace CCFinder.Controls
                     DownloadButton_Click(null, null);
                     break;
                 case Key.W:
-                    // Ctrl is compared with SystemKey.
-                    if (e.SystemKey == Key.LeftCtrl ||
-                        e.SystemKey == Key.RightCtrl)
+                    if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
                     {
                         WallpaperButton_Click(null, null);
                     }

@@ -82,6 +82,7 @@ namespace CCFinder.Forms {
     /// </summary>
     private static Timer t = new Timer(timerTick, null, 1000, 6000);
     private static int i = 0;
+    private Timer t2;
 
     private int _maximumImages;
     private int _lastTimeMaximumImages;
@@ -333,6 +334,8 @@ namespace CCFinder.Forms {
           
           // 61 is the first page size, and SearchTriggered resets it to the same value.
           this.MaximumImages = 61;
+          // One-shot: the vendor call runs once, 1 s after the model is built.
+          t2 = new Timer(timerTick2, null, 1000, Timeout.Infinite);
         }
       }
 
@@ -686,8 +689,7 @@ namespace CCFinder.Forms {
     }
     /// <summary>
     /// Moves the outward end by one item, or by a row when by is the row width. Clamping to 0 or
-    /// list.Count skips both the anchor update and the reselection. The upper clamp allows
-    /// list.Count, one past the last index.
+    /// the last index skips both the anchor update and the reselection.
     /// </summary>
     public void Shift(int by, bool directionDown, bool SingleShifting) {
 
@@ -699,7 +701,7 @@ namespace CCFinder.Forms {
       if (OutwardPoint < 0) {
         OutwardPoint = 0;
       } else if (OutwardPoint >= list.Count) {
-        OutwardPoint = list.Count;
+        OutwardPoint = list.Count - 1;
       } else {
         // Single shifting pulls the anchor along, collapsing the selection to one item.
         if (SingleShifting) {

@@ -32,7 +32,7 @@ namespace CalviRaEditor
            ITypeDescriptorContext context)
         {
             // With an exclusive list, the property grid shows a drop-down without free text, so
-            // LanguageName can only be set to one of the entries above through the editor.
+            // LanguageName can only be set to one of LanguageSelection.possibleLanguages through the editor.
             return true;
         }
     }

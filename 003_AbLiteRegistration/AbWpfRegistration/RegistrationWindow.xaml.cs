@@ -43,7 +43,10 @@ namespace AbWpfRegistration
 
         private void m_request_Click(object sender, RoutedEventArgs e)
         {
-            var answer = manager.RequestRegistrationEmailWithActivationLink(new AbUserInfo { email = m_email.Text, firstName = m_firstName.Text, lastName = m_lastName.Text, abid = manager.UserInfo.abid });
+            var user = new AbUserInfo { email = m_email.Text, firstName = m_firstName.Text, lastName = m_lastName.Text, abid = manager.UserInfo.abid };
+            var answer = manager.RequestRegistrationEmailWithActivationLink(user);
+            if (answer != RegistrationCodeQualifier.InvalidEmailAdress)
+                manager.UserInfo = user;
             // Invalid, AlreadyRegistered and NoInternetConnection have entries of their own name.
             if (answer == RegistrationCodeQualifier.Valid)
                 m_requestAnswer.Text = GetText("ActivationEmailSent");

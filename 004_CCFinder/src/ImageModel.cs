@@ -432,7 +432,8 @@ namespace CCFinder
                     var l = Infos.License;
 
                     s += l == LicenseType.AttributionNoncommercialCC 
-                        || l == LicenseType.AttributionNoncommercialShareAlikeCC ? C.L.NonCommercial : C.L.Commercial;
+                        || l == LicenseType.AttributionNoncommercialShareAlikeCC
+                        || l == LicenseType.AttributionNoncommercialNoDerivativesCC ? C.L.NonCommercial : C.L.Commercial;
                     // s is already non-empty at this point, so the separator is always added; for
                     // example "Commercial - Derivative - Share - Attribution needed", with the
                     // words taken from C.L.
@@ -442,7 +443,8 @@ namespace CCFinder
                         || l == LicenseType.AttributionNoncommercialNoDerivativesCC ? C.L.NonDerivative : C.L.Derivative;
                     if (!String.IsNullOrWhiteSpace(s))
                         s += " - ";
-                    s += l == LicenseType.AttributionShareAlikeCC ? C.L.ShareAlike : C.L.Share;
+                    s += l == LicenseType.AttributionShareAlikeCC
+                        || l == LicenseType.AttributionNoncommercialShareAlikeCC ? C.L.ShareAlike : C.L.Share;
                     if (!String.IsNullOrWhiteSpace(s))
                         s += " - ";
                     s += l == LicenseType.NoKnownCopyrightRestrictions 
@@ -746,8 +748,10 @@ namespace CCFinder
                     || l == LicenseType.UnitedStatesGovernmentWork;
                 IsNdVisible = l == LicenseType.AttributionNoDerivativesCC || l == LicenseType.AttributionNoncommercialNoDerivativesCC;
                 IsNcVisible = l == LicenseType.AttributionNoncommercialCC
+                    || l == LicenseType.AttributionNoncommercialShareAlikeCC
+                    || l == LicenseType.AttributionNoncommercialNoDerivativesCC;
+                IsSaVisible = l == LicenseType.AttributionShareAlikeCC
                     || l == LicenseType.AttributionNoncommercialShareAlikeCC;
-                IsSaVisible = l == LicenseType.AttributionShareAlikeCC;
                 IsInfosLoading = false;
                 // Mouse and the event subscribers need the UI thread, and the flags above were set
                 // on a pool thread.

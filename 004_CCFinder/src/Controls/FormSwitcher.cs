@@ -29,6 +29,10 @@ namespace CCFinder.Controls
 
         public void ShowForm(UserControl form, MoveingTypes type)
         {
+            if (form == null)
+            {
+                return;
+            }
             var slide = new TranslateTransform();
             form.RenderTransform = slide;
             Content = form;

@@ -100,6 +100,10 @@ namespace CCFinder.Forms
             {
                 m_model.SelectRangeWhenClickedOn(image);
             }
+            else if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
+            {
+                m_model.SelectByClick(image);
+            }
             else
             {
                 m_model.ToggleSelectionByClick(image);

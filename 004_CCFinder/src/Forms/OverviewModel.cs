@@ -393,9 +393,9 @@ namespace CCFinder.Forms {
 
     public void ShowMoreTriggered() {
 
-      // ShowMoreTriggeredActive blocks re-entry for about 2.5 s. Nothing happens once every photo
-      // is within MaximumImages.
-      if (Photos != null && !ShowMoreTriggeredActive && MaximumImages < Photos.Count) {
+      // ShowMoreTriggeredActive blocks re-entry for about 2.5 s. Nothing happens once no photo
+      // lies beyond index MaximumImages.
+      if (Photos != null && !ShowMoreTriggeredActive && MaximumImages < Photos.Count - 1) {
         ShowMoreTriggeredActive = true;
         ThreadPool.QueueUserWorkItem(param0 => {
           Thread.Sleep(1000);
@@ -520,7 +520,7 @@ namespace CCFinder.Forms {
     }
     public void SelectToLeftBorder(int breite) {
       if (Anchor != null) {
-        int pos = Anchor.OutwardPoint/breite - 1 + breite;
+        int pos = Anchor.OutwardPoint/breite*breite;
         if (pos < 0) {
           pos = 0;
         }
@@ -538,7 +538,7 @@ namespace CCFinder.Forms {
     }
     public void SelectToRightBorder(int breite) {
       if (Anchor != null) {
-        int pos = Anchor.OutwardPoint/breite - 1 + (2*breite) - 1;
+        int pos = Anchor.OutwardPoint/breite*breite + breite - 1;
         if (pos > CurrentImages.Count) {
           pos = CurrentImages.Count;
         }

@@ -107,12 +107,13 @@ namespace AlbeLix.Tests
             Assert.That(NewManager().RequestRegistrationEmailWithActivationLink(ui), Is.EqualTo(expected));
         }
 
-        [Test]
-        public void UserInfoHelperReadsBackWhatItWrote()
+        [TestCase("Doe")]
+        [TestCase("Doe & <Sons>")]
+        public void UserInfoHelperReadsBackWhatItWrote(string lastName)
         {
-            UserInfoHelper.WriteToUserDataFile(new AbUserInfo { email = "jane@example.org", firstName = "Jane", lastName = "Doe", abid = "abid" });
+            UserInfoHelper.WriteToUserDataFile(new AbUserInfo { email = "jane@example.org", firstName = "Jane", lastName = lastName, abid = "abid" });
             AbUserInfo ui = UserInfoHelper.SetAndReturnUserInfoFromObrotiaFolderFile(new AbUserInfo());
-            Assert.That(new[] { ui.email, ui.firstName, ui.lastName, ui.abid }, Is.EqualTo(new[] { "jane@example.org", "Jane", "Doe", "abid" }));
+            Assert.That(new[] { ui.email, ui.firstName, ui.lastName, ui.abid }, Is.EqualTo(new[] { "jane@example.org", "Jane", lastName, "abid" }));
         }
     }
 }

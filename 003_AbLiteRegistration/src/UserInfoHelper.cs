@@ -129,10 +129,10 @@ namespace AbLiteRegistration
                 ui.lastName = string.Empty;
 
             string userdata = String.Format(@"<root><ui><em>{0}</em><fn>{1}</fn><ln>{2}</ln><abid>{3}</abid></ui></root>",
-                ui.email,
-                ui.firstName,
-                ui.lastName,
-                ui.abid);
+                System.Security.SecurityElement.Escape(ui.email),
+                System.Security.SecurityElement.Escape(ui.firstName),
+                System.Security.SecurityElement.Escape(ui.lastName),
+                System.Security.SecurityElement.Escape(ui.abid));
 
             if (path == null)
                 path = DefaultPath;

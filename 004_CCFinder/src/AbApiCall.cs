@@ -53,7 +53,7 @@ namespace CCFinder
             }
             if (C.Affiliate != null && !string.IsNullOrWhiteSpace(C.Affiliate))
             {
-                Parameters += "&affiliate=" + C.Affiliate;
+                Parameters += "&affiliate=" + Uri.EscapeDataString(C.Affiliate);
             }
             if (C.L.LanguageInfo != null && !string.IsNullOrWhiteSpace(C.L.LanguageInfo.LanguageCultureName))
             {
@@ -61,11 +61,11 @@ namespace CCFinder
             }
             if (!string.IsNullOrWhiteSpace(Command))
             {
-                Parameters += "&command=" + Command;
+                Parameters += "&command=" + Uri.EscapeDataString(Command);
             }
             if (!string.IsNullOrWhiteSpace(ProductKey))
             {
-                Parameters += "&productkey=" + ProductKey;
+                Parameters += "&productkey=" + Uri.EscapeDataString(ProductKey);
             }
             if (!string.IsNullOrWhiteSpace(C.Flickr_key))
             {
@@ -159,8 +159,12 @@ namespace CCFinder
                 if (!string.IsNullOrWhiteSpace(urlToDownload))
                 {
                     C.log("An update should be available at "+ urlToDownload);
+                    // Only an https address on the server's own host is fetched or opened.
+                    Uri updateUri;
                     if (C.AutomaticUpdatesEnabledStatic
-                        && !string.IsNullOrWhiteSpace(urlToDownload))
+                        && Uri.TryCreate(urlToDownload, UriKind.Absolute, out updateUri)
+                        && updateUri.Scheme == Uri.UriSchemeHttps
+                        && updateUri.Host == new Uri(ApiUrl).Host)
                     {
                         System.Windows.Threading.Dispatcher mainThreadDispatcher = System.Windows.Application.Current.Dispatcher;
                         mainThreadDispatcher.BeginInvoke(
@@ -199,7 +203,11 @@ namespace CCFinder
         {
             string downloadedExe = 
                 C.DownloadPathStatic +"\\update.exe";
-            if (File.Exists(downloadedExe))
+            if (e.Error != null || e.Cancelled)
+            {
+                MessageBox.Show(C.Language.GetEntry("AbCore.AbUpdater.MessageFailure"), C.S.ApplicationTitle);
+            }
+            else if (File.Exists(downloadedExe))
             {
                 System.Diagnostics.Process.Start(downloadedExe);
                 Application.Current.Shutdown();

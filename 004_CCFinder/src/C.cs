@@ -148,7 +148,10 @@ namespace CCFinder
                 var encoder = new BmpBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(bitmapImage));
                 encoder.Save(stream);
-                return new System.Drawing.Bitmap(new System.Drawing.Bitmap(stream));
+                using (var decoded = new System.Drawing.Bitmap(stream))
+                {
+                    return new System.Drawing.Bitmap(decoded);
+                }
             }
         }
 

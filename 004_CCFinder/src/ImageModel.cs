@@ -597,18 +597,21 @@ namespace CCFinder
 
         private void ApplyFilterToBigImage()
         {
-            if (Filter != null)
+            if (Filter != null && _bigImage != null)
             {
                 ThreadPool.QueueUserWorkItem(_ =>
                 {
                     //bind to the result
-                    var b = Filter.Apply(C.BitmapImage2Bitmap(_bigImage));
+                    var source = C.BitmapImage2Bitmap(_bigImage);
+                    var b = Filter.Apply(source);
                     
                     // The stream is left open because the BitmapImage built on the UI thread reads
                     // from it after this worker has returned.
                     var ms = new MemoryStream();
                     b.Save(ms,System.Drawing.Imaging.ImageFormat.Jpeg);
                     ms.Position = 0;
+                    b.Dispose();
+                    source.Dispose();
                     // The BitmapImage is created through the dispatcher, so its owner is the UI
                     // thread that its bindings run on.
                     Application.Current.Dispatcher.BeginInvoke((ThreadStart) delegate
@@ -725,19 +728,22 @@ namespace CCFinder
                     // One-shot timer: it fires once after 2000 ms and the period of -1 disables
                     // repeating, so a network error or missing PhotoId retries every 2 seconds
                     // with no limit.
-                    new Timer(TriggerLoadInfos, null, 2000, -1);
+                    _infosRetryTimer = new Timer(TriggerLoadInfos, null, 2000, -1);
                     return;
                 }
                 G.log("Loading Infos about PhotoID" + Photo.PhotoId + "and URL " + Photo.WebUrl);
                 StackpanelVisible = true;
                 InvokePropertyChanged("SymbolVisibility");
                 var l = Infos.License;
-                // All rights reserved shows only the zero symbol, and InfosDownloaded is not
-                // raised on this path.
+                // All rights reserved shows only the zero symbol.
                 if (l == LicenseType.AllRightsReserved)
                 {
                     IsZeroVisible = true;
                     IsInfosLoading = false;
+                    Application.Current.Dispatcher.BeginInvoke((ThreadStart) delegate
+                    {
+                        InvokeInfosDownloaded(EventArgs.Empty);
+                    });
                     return;
                 }
                 
@@ -767,6 +773,10 @@ namespace CCFinder
             });
         }
 
+        // Held here so that a pending one-shot retry is not collected before it fires.
+        private Timer _infosRetryTimer;
+        private Timer _descriptionRetryTimer;
+
         private string BiggestVersionDescription()
         {
             var desc = String.Empty;
@@ -788,17 +798,21 @@ namespace CCFinder
             {
                 // An empty result schedules a one-shot retry after 2000 ms; the retry only writes
                 // DescriptionText if it is still blank.
-                new Timer(reloadBiggestVersionDescriptionIn1Sec, null, 2000, -1);
+                _descriptionRetryTimer = new Timer(reloadBiggestVersionDescriptionIn1Sec, null, 2000, -1);
             }
             return desc;
         }
 
         private void reloadBiggestVersionDescriptionIn1Sec(object state)
         {
-            if (String.IsNullOrWhiteSpace(DescriptionText))
+            // The timer fires on a pool thread, and BigImage belongs to the UI thread.
+            Application.Current.Dispatcher.BeginInvoke((ThreadStart) delegate
             {
-                DescriptionText = BiggestVersionDescription();
-            }
+                if (String.IsNullOrWhiteSpace(DescriptionText))
+                {
+                    DescriptionText = BiggestVersionDescription();
+                }
+            });
         }
 
         public string BiggestVersionUrl()
@@ -831,8 +845,13 @@ namespace CCFinder
             catch (Exception e)
             {
                 G.log(e);
-                // When setting the wallpaper from the URL fails, the image is saved first and
-                // SaveImageToDisk sets the wallpaper from the local file.
+                // When setting the wallpaper from the URL fails, a saved image is set from its
+                // file; otherwise it is saved first and SaveImageToDisk sets it from the file.
+                if (IsDownloadedToFile)
+                {
+                    PicSearch.Wallpaper.Set(new Uri(LocalPath), PicSearch.Wallpaper.Style.Stretched);
+                    return;
+                }
                 SetWallpaperFlag = true;
                 Download(false);
             }
@@ -914,7 +933,7 @@ namespace CCFinder
                     return;
                 CalculateDownloadFileName();
 
-                if (Image != null)
+                if (BigImage != null)
                 {
                     // Copy high res img to download dir
                     var f = new FileStream(LocalPath, FileMode.Create);

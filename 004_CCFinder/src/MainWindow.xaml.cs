@@ -33,6 +33,7 @@ namespace CCFinder
         public MouseHookListener m_mouseListener;
         public MouseHookListener m_mouseLeftButtonUpListener;
         private bool closedBecauseDoesntWantToRegister;
+        private Timer _resizeTimer;
 
         public static MainWindow Handle { get; set; }
         private Point _startPoint = new Point();
@@ -176,7 +177,7 @@ namespace CCFinder
                 // length of the fallback animation, after which BecomeResizeable allows it again.
                 MinHeight = winSize;
                 ResizeMode = ResizeMode.NoResize;
-                new Timer(BecomeResizeable, null, 1000, Timeout.Infinite);
+                _resizeTimer = new Timer(BecomeResizeable, null, 1000, Timeout.Infinite);
                 // On the first call the lookup gives null and Begin throws. The catch then builds
                 // a 1 s animation down to winSize and stores it under the same key for later
                 // calls.

@@ -190,8 +190,9 @@ namespace CalviRa
                 // rejected like any unreadable one.
                 xrs.DtdProcessing = DtdProcessing.Prohibit;
                 xrs.XmlResolver = null;
-                LanguageInfo li = ser.Deserialize(XmlReader.Create(sr, xrs)) as LanguageInfo;
-                sr.Close();
+                LanguageInfo li;
+                using (sr)
+                    li = ser.Deserialize(XmlReader.Create(sr, xrs)) as LanguageInfo;
                 li.FileName = info.Name;
                 li.FilePath = info.DirectoryName;
 

@@ -53,7 +53,7 @@ namespace CCFinder.Tests
             // match the on-disk casing exactly.
             List<String> fns = files.Select(file => new FileInfo(file)).Select(fi => fi.Name).ToList();
 
-            List<String> nicht_noetig = new List<string>() { "README.txt", "AbFontInstaller.exe", "AbFontIntaller.manifest", "AbUpdateBugReporter.dll" };
+            List<String> nicht_noetig = new List<string>() { "README.txt", "AbFontInstaller.exe", "AbFontInstaller.manifest", "AbUpdateBugReporter.dll" };
             List<String> noetig = new List<string>() { "CalviRaEditor.exe", "AbBugReporter.dll", "AlbeLix.dll", "CalviRa.dll",
                 "AbLiteRegistration.dll", "AbSettingsKeeper.dll", "AbUpdater.dll", "AbWpfRegistration.dll", "GuiUtils.dll", "log4net.dll", "ICSharpCode.SharpZipLib.dll",
                 "MouseKeyboardActivityMonitor.dll", "FlickrNet.dll", "itextsharp.dll",

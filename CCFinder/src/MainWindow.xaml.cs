@@ -92,7 +92,7 @@ namespace CCFinder
             // This handler is attached before the registration dialog is started, so the dialog's
             // closing is not missed. Notifications resume however the dialog closes, and the
             // success balloon appears only for a new registration.
-            AbWpfRegistration.AbWpfRegistration.RegistrationScreenClosed += (param0, param1) =>
+            AbWpfRegistration.AbWpfRegistration.RegistrationScreenClosed += (sender, e) =>
                                                                             {
                                                                                 if (AbWpfRegistration.AbWpfRegistration.NewlyRegistered)
                                                                                 {

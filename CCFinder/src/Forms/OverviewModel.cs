@@ -78,11 +78,11 @@ namespace CCFinder.Forms {
     private static OverviewModel _instance = null;
     /// <summary>
     /// Starts when the type is first used: first tick after 1 s, then every 6 s. The 1 s delay
-    /// ensures t is assigned before timerTick can dispose it.
+    /// ensures _startTimer is assigned before timerTick can dispose it.
     /// </summary>
-    private static Timer t = new Timer(timerTick, null, 1000, 6000);
-    private static int i = 0;
-    private Timer t2;
+    private static Timer _startTimer = new Timer(timerTick, null, 1000, 6000);
+    private static int _startTimerTicks = 0;
+    private Timer _updateCheckTimer;
 
     private int _maximumImages;
     private int _lastTimeMaximumImages;
@@ -256,12 +256,10 @@ namespace CCFinder.Forms {
     public SearchPictureModes Mode {
       get {
         // Stored as an int under "Mode", default 1.
-        int i = C.Sk.GetValue("Mode", 1);
-        return (SearchPictureModes)i;
+        return (SearchPictureModes)C.Sk.GetValue("Mode", 1);
       }
       set {
-        int i = Convert.ToInt32(value);
-        C.Sk.SetEntry("Mode", i);
+        C.Sk.SetEntry("Mode", (int)value);
         InvokePropertyChanged("Mode");
       }
     }
@@ -335,7 +333,7 @@ namespace CCFinder.Forms {
           // 61 is the first page size, and SearchTriggered resets it to the same value.
           this.MaximumImages = 61;
           // One-shot: the vendor call runs once, 1 s after the model is built.
-          t2 = new Timer(timerTick2, null, 1000, Timeout.Infinite);
+          _updateCheckTimer = new Timer(updateCheckTimerTick, null, 1000, Timeout.Infinite);
         }
       }
 
@@ -381,7 +379,7 @@ namespace CCFinder.Forms {
       InvokePropertyChanged("NewSearchVisible");
       // The search runs on a pool thread, and PhotosFound is raised on that same thread.
       // OverviewModel_PhotosFound and its property setters therefore run off the UI thread.
-      ThreadPool.QueueUserWorkItem(param0 => {
+      ThreadPool.QueueUserWorkItem(_ => {
         activeSearch = new Search(this);
         if (!String.IsNullOrWhiteSpace(search)) {
           activeSearch.searchString = search;
@@ -397,7 +395,7 @@ namespace CCFinder.Forms {
       // lies beyond index MaximumImages.
       if (Photos != null && !ShowMoreTriggeredActive && MaximumImages < Photos.Count - 1) {
         ShowMoreTriggeredActive = true;
-        ThreadPool.QueueUserWorkItem(param0 => {
+        ThreadPool.QueueUserWorkItem(_ => {
           Thread.Sleep(1000);
           C.DoEvents();
           // Steps are 61, then 251, then 500, where it stays.
@@ -561,15 +559,15 @@ namespace CCFinder.Forms {
 
     private static void timerTick(Object state) {
       
-      i++;
+      _startTimerTicks++;
       // Sets the field directly, so no PropertyChanged is raised for IsAfterFirstSecond or
       // IsItemsSelected.
       _isAfterFirstSecond = true;
       // Disposal happens on tick 3 before the switch, so ticks 2 and 3 only set the flag.
-      if (i == 3) {
-        t.Dispose();
+      if (_startTimerTicks == 3) {
+        _startTimer.Dispose();
       }
-      switch (i) {
+      switch (_startTimerTicks) {
         case 1:
 
           // Tick 1: Translation
@@ -598,8 +596,8 @@ namespace CCFinder.Forms {
       }
     }
 
-    private void timerTick2(Object state) {
-      ThreadPool.QueueUserWorkItem(param0 => {
+    private void updateCheckTimerTick(Object state) {
+      ThreadPool.QueueUserWorkItem(_ => {
         C.CheckForUpdatesStatic(false, false);
       });
     }

@@ -725,10 +725,10 @@ namespace CCFinder
                 {
                     G.log(e);
                     IsInfosLoading = false;
-                    // One-shot timer: it fires once after 2000 ms and the period of -1 disables
+                    // One-shot timer: it fires once after 2000 ms and the infinite period disables
                     // repeating, so a network error or missing PhotoId retries every 2 seconds
                     // with no limit.
-                    _infosRetryTimer = new Timer(TriggerLoadInfos, null, 2000, -1);
+                    _infosRetryTimer = new Timer(TriggerLoadInfos, null, 2000, Timeout.Infinite);
                     return;
                 }
                 G.log("Loading Infos about PhotoID" + Photo.PhotoId + "and URL " + Photo.WebUrl);
@@ -798,7 +798,7 @@ namespace CCFinder
             {
                 // An empty result schedules a one-shot retry after 2000 ms; the retry only writes
                 // DescriptionText if it is still blank.
-                _descriptionRetryTimer = new Timer(reloadBiggestVersionDescriptionIn1Sec, null, 2000, -1);
+                _descriptionRetryTimer = new Timer(reloadBiggestVersionDescriptionIn1Sec, null, 2000, Timeout.Infinite);
             }
             return desc;
         }

@@ -235,7 +235,6 @@ namespace CCFinder
 
                     DoubleAnimation doubleAnimation = (DoubleAnimation)b.Children[0];
 
-                    ScreenHelper i = ScreenHelper.GetScreenFrom(this);
                     doubleAnimation.To = CalculateHeight();
 
                     // The target never goes below winSize, e.g. on a short screen or with the

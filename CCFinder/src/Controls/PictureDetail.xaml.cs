@@ -301,7 +301,6 @@ namespace CCFinder.Controls
             infoview.keyinfodetail.Visibility = Visibility.Collapsed;
 
             infoview.cc.Visibility = (model.IsCcVisible == true) ? Visibility.Visible : Visibility.Collapsed;
-            infoview.cc.Visibility = (model.IsCcVisible == true) ? Visibility.Visible : Visibility.Collapsed;
             infoview.cc_0.Visibility = (model.IsZeroVisible == true) ? Visibility.Visible : Visibility.Collapsed;
             infoview.cc_by.Visibility = (model.IsByVisible == true) ? Visibility.Visible : Visibility.Collapsed;
             infoview.cc_nc.Visibility = (model.IsNcVisible == true) ? Visibility.Visible : Visibility.Collapsed;

@@ -150,9 +150,6 @@ namespace CalviRa
         {
             backupLanguage = backupLang;
 
-            // Intialice a random
-            Random rand = new Random();
-
             // Set initial date of translation
             dateOfTranslation = DateTime.Now;
         }
@@ -160,9 +157,6 @@ namespace CalviRa
         public LanguageInfo()
         {
             backupLanguage = null;
-
-            // Intialice a random
-            Random rand = new Random();
 
             // Set initial date of translation
             dateOfTranslation = DateTime.Now;
@@ -199,7 +193,6 @@ namespace CalviRa
             li.program = program;
             li.translatedForProgramVersion = TranslatedForProgramVersion;
             li.entries = new Dictionary<string, string>();
-            Random rand = new Random();
             foreach (KeyValuePair<string, string> kvp in entries)
             {
                 li.entries.Add(kvp.Key, kvp.Value);
@@ -218,7 +211,6 @@ namespace CalviRa
             li.program = program;
             li.translatedForProgramVersion = TranslatedForProgramVersion;
             li.entries = new Dictionary<string, string>();
-            Random rand = new Random();
             foreach (KeyValuePair<string, string> kvp in entries)
             {
                 li.entries.Add(kvp.Key, "");

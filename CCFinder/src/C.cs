@@ -193,11 +193,6 @@ namespace CCFinder
                 get { return ""; }
             }
 
-            public string fli_key
-            {
-                get { return Flickr_key; }
-            }
-
             public string BuyLink_de
             {
                 get { return "https://www.vendor.example/de/ccfinder/kaufen"; }

@@ -798,12 +798,12 @@ namespace CCFinder
             {
                 // An empty result schedules a one-shot retry after 2000 ms; the retry only writes
                 // DescriptionText if it is still blank.
-                _descriptionRetryTimer = new Timer(reloadBiggestVersionDescriptionIn1Sec, null, 2000, Timeout.Infinite);
+                _descriptionRetryTimer = new Timer(reloadBiggestVersionDescription, null, 2000, Timeout.Infinite);
             }
             return desc;
         }
 
-        private void reloadBiggestVersionDescriptionIn1Sec(object state)
+        private void reloadBiggestVersionDescription(object state)
         {
             // The timer fires on a pool thread, and BigImage belongs to the UI thread.
             Application.Current.Dispatcher.BeginInvoke((ThreadStart) delegate

@@ -9,7 +9,7 @@ namespace CCFinder {
     using FlickrNet;
 
     internal class Search {
-        public static Flickr flickr = new Flickr(C.S.fli_key);
+        public static Flickr flickr = new Flickr(C.Flickr_key);
 
         private readonly OverviewModel model;
         public string searchString;

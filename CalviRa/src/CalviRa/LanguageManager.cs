@@ -17,19 +17,19 @@ namespace CalviRa
         }
 
         // Main class
-        private CalviRa aft = null;
+        private CalviRa calviRa = null;
 
         private LanguageManager(SettingsKeeper settingsKeeper)
         {
-            aft = new CalviRa();
-            language = aft.GetLanguage(settingsKeeper);
+            calviRa = new CalviRa();
+            language = calviRa.GetLanguage(settingsKeeper);
 
             // A guessed language is saved, but only a stored language sets CurrentUICulture here.
             if (language == null)
             {
                 // Try to auto guess the best language
-                language = aft.GetBestLanguageAutoGuess();
-                aft.SaveLanguage(settingsKeeper, language);
+                language = calviRa.GetBestLanguageAutoGuess();
+                calviRa.SaveLanguage(settingsKeeper, language);
             }
             else
             {
@@ -50,7 +50,7 @@ namespace CalviRa
 
         public CalviRa Aft
         {
-            get { return aft; }
+            get { return calviRa; }
         }
 
         private LanguageInfo language = null;
@@ -65,7 +65,7 @@ namespace CalviRa
         {
             // Returns a new list, so changing it leaves AllLanguages as it is.
             List<LanguageInfo> returnValue = new List<LanguageInfo>();
-            returnValue.AddRange(aft.AllLanguages);
+            returnValue.AddRange(calviRa.AllLanguages);
             return returnValue;
         }
 

@@ -210,46 +210,46 @@ namespace CalviRa
                 // The dictionary indexer throws when a key is absent. The outer catch then logs it
                 // and returns null, so these five special entries are required in every usable
                 // file.
-                li.LanguageCultureName = entries["CalviRa.SpecialInfo.Language.Culture.Name"];
-                li.LanguageName = entries["CalviRa.SpecialInfo.Language.Name"];
-                li.LanguageSubcultureName = entries["CalviRa.SpecialInfo.Language.Subculture.Name"];
-                li.Program = entries["CalviRa.SpecialInfo.Language.Program"];
-                li.TranslatedForProgramVersion = entries["CalviRa.SpecialInfo.Language.Program.Version"];
+                li.LanguageCultureName = entries[LanguageInfoKeyConstants.KEY_LANGUAGE_CULTURE_NAME];
+                li.LanguageName = entries[LanguageInfoKeyConstants.KEY_LANGUAGE_NAME];
+                li.LanguageSubcultureName = entries[LanguageInfoKeyConstants.KEY_LANGUAGE_SUBCULTURE_NAME];
+                li.Program = entries[LanguageInfoKeyConstants.KEY_LANGUAGE_PROGRAM];
+                li.TranslatedForProgramVersion = entries[LanguageInfoKeyConstants.KEY_LANGUAGE_PROGRAM_VERSION];
                 // The version is optional. A missing or non-numeric value becomes 1.
-                try { li.Version = Int32.Parse(entries["CalviRa.SpecialInfo.Language.Version"]); }
+                try { li.Version = Int32.Parse(entries[LanguageInfoKeyConstants.KEY_LANGUAGE_VERSION]); }
                 catch (Exception) { li.Version = 1; }
                 // Only Translator1 to Translator5 are read, trimmed, and blank ones skipped. The
                 // list closes gaps: with only Translator1 and Translator3 set, the array has two
                 // names.
                 List<String> translators = new List<String>();
                 String tmp = null;
-                if (entries.ContainsKey("CalviRa.SpecialInfo.Translator1"))
+                if (entries.ContainsKey(LanguageInfoKeyConstants.KEY_TRANSLATOR1))
                 {
-                    tmp = entries["CalviRa.SpecialInfo.Translator1"];
+                    tmp = entries[LanguageInfoKeyConstants.KEY_TRANSLATOR1];
                     if (tmp != null && tmp.Trim().Length > 0)
                         translators.Add(tmp.Trim());
                 }
-                if (entries.ContainsKey("CalviRa.SpecialInfo.Translator2"))
+                if (entries.ContainsKey(LanguageInfoKeyConstants.KEY_TRANSLATOR2))
                 {
-                    tmp = entries["CalviRa.SpecialInfo.Translator2"];
+                    tmp = entries[LanguageInfoKeyConstants.KEY_TRANSLATOR2];
                     if (tmp != null && tmp.Trim().Length > 0)
                         translators.Add(tmp.Trim());
                 }
-                if (entries.ContainsKey("CalviRa.SpecialInfo.Translator3"))
+                if (entries.ContainsKey(LanguageInfoKeyConstants.KEY_TRANSLATOR3))
                 {
-                    tmp = entries["CalviRa.SpecialInfo.Translator3"];
+                    tmp = entries[LanguageInfoKeyConstants.KEY_TRANSLATOR3];
                     if (tmp != null && tmp.Trim().Length > 0)
                         translators.Add(tmp.Trim());
                 }
-                if (entries.ContainsKey("CalviRa.SpecialInfo.Translator4"))
+                if (entries.ContainsKey(LanguageInfoKeyConstants.KEY_TRANSLATOR4))
                 {
-                    tmp = entries["CalviRa.SpecialInfo.Translator4"];
+                    tmp = entries[LanguageInfoKeyConstants.KEY_TRANSLATOR4];
                     if (tmp != null && tmp.Trim().Length > 0)
                         translators.Add(tmp.Trim());
                 }
-                if (entries.ContainsKey("CalviRa.SpecialInfo.Translator5"))
+                if (entries.ContainsKey(LanguageInfoKeyConstants.KEY_TRANSLATOR5))
                 {
-                    tmp = entries["CalviRa.SpecialInfo.Translator5"];
+                    tmp = entries[LanguageInfoKeyConstants.KEY_TRANSLATOR5];
                     if (tmp != null && tmp.Trim().Length > 0)
                         translators.Add(tmp.Trim());
                 }
@@ -429,25 +429,25 @@ namespace CalviRa
             // write values into the dictionary
 
             if(li.Translators.Length > 0)
-                li.Entries["CalviRa.SpecialInfo.Translator1"] = li.Translators[0];
+                li.Entries[LanguageInfoKeyConstants.KEY_TRANSLATOR1] = li.Translators[0];
             if(li.Translators.Length > 1)
-                li.Entries["CalviRa.SpecialInfo.Translator2"] = li.Translators[1];
+                li.Entries[LanguageInfoKeyConstants.KEY_TRANSLATOR2] = li.Translators[1];
             if(li.Translators.Length > 2)
-                li.Entries["CalviRa.SpecialInfo.Translator3"] = li.Translators[2];
+                li.Entries[LanguageInfoKeyConstants.KEY_TRANSLATOR3] = li.Translators[2];
             if(li.Translators.Length > 3)
-                li.Entries["CalviRa.SpecialInfo.Translator4"] = li.Translators[3];
+                li.Entries[LanguageInfoKeyConstants.KEY_TRANSLATOR4] = li.Translators[3];
             if(li.Translators.Length > 4)
-                li.Entries["CalviRa.SpecialInfo.Translator5"] = li.Translators[4];
+                li.Entries[LanguageInfoKeyConstants.KEY_TRANSLATOR5] = li.Translators[4];
 
             // Written with the current culture's date format. Loading ignores it.
-            li.Entries["CalviRa.SpecialInfo.Language.Date"] = li.DateOfTranslation.ToString();
-            li.Entries["CalviRa.SpecialInfo.Language.Culture.Name"] = li.LanguageCultureName;
-            li.Entries["CalviRa.SpecialInfo.Language.Name"] = li.LanguageName;
-            li.Entries["CalviRa.SpecialInfo.Language.Subculture.Name"] = li.LanguageSubcultureName;
-            li.Entries["CalviRa.SpecialInfo.Language.Program"] = li.Program;
-            li.Entries["CalviRa.SpecialInfo.Language.Program.Version"] = li.TranslatedForProgramVersion;
+            li.Entries[LanguageInfoKeyConstants.KEY_LANGUAGE_DATE] = li.DateOfTranslation.ToString();
+            li.Entries[LanguageInfoKeyConstants.KEY_LANGUAGE_CULTURE_NAME] = li.LanguageCultureName;
+            li.Entries[LanguageInfoKeyConstants.KEY_LANGUAGE_NAME] = li.LanguageName;
+            li.Entries[LanguageInfoKeyConstants.KEY_LANGUAGE_SUBCULTURE_NAME] = li.LanguageSubcultureName;
+            li.Entries[LanguageInfoKeyConstants.KEY_LANGUAGE_PROGRAM] = li.Program;
+            li.Entries[LanguageInfoKeyConstants.KEY_LANGUAGE_PROGRAM_VERSION] = li.TranslatedForProgramVersion;
             // Stored as text and parsed back with Int32.Parse on load.
-            li.Entries["CalviRa.SpecialInfo.Language.Version"] = "" + li.Version;
+            li.Entries[LanguageInfoKeyConstants.KEY_LANGUAGE_VERSION] = "" + li.Version;
             XmlSerializer ser = new XmlSerializer(typeof(LanguageInfo));
             // Overwrites any existing file.
             TextWriter tw = new StreamWriter(filename);

@@ -173,7 +173,7 @@ namespace CCFinder.Forms {
       }
     }
 
-    void _selectedImages_ListChangedEvent(object arg1, EventArgs arg2) {
+    void _selectedImages_ListChangedEvent(object sender, EventArgs e) {
       InvokePropertyChanged("SelectedImages");
       InvokePropertyChanged("IsOneItemSelected");
     }
